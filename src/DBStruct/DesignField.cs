@@ -127,7 +127,7 @@ namespace DBStruct{
 			// Parent adjustment runs only for edits coming from the UI. During file loading the
 			// table sizes itself once in FromXML instead of once per field.
 			if( Loader.FromUI ){
-				if( ((DesignDBTableElement)myParent).RefreshPreferredWidth() ){
+				if( ((DesignDBTableElement)myParent).RefreshPreferredWidth(this) ){
 					myParent.Resize();
 					myParent.Invalidate();
 				}

@@ -32,12 +32,19 @@ namespace XDesignerCommon
 		public string MovePrevious()
 		{
 			if( CanMovePrevious ) intPosition --;
-			return (string)myItems[intPosition];
+			return Current;
 		}
 		public string MoveNext()
 		{
 			if( CanMoveNext ) intPosition ++;
-			return (string)myItems[intPosition];
+			return Current;
+		}
+		/// <summary>
+		/// The string at the position; null while the list is empty.
+		/// </summary>
+		private string Current
+		{
+			get { return intPosition < 0 ? null : (string)myItems[intPosition]; }
 		}
 	}
 

@@ -250,9 +250,9 @@ namespace XDesignerData
 						string strIndexDesc = myReader.GetString(1);
 						string strIndexKeys = myReader.GetString(2);
 						// The third column of sp_helpindex lists the keys separated by commas;
-						// every key in an index whose description contains "primary" is flagged as
-						// part of the key.
-						bool PrimaryKey = strIndexDesc.ToLower().IndexOf("primary") >= 0;
+						// every key in an index whose description contains "primary key" is flagged
+						// as part of the key ("located on PRIMARY" only names the filegroup).
+						bool PrimaryKey = strIndexDesc.ToLower().IndexOf("primary key") >= 0;
 						foreach( string k in strIndexKeys.Split(',') ) 
 						{
 							FieldInformation myF = t[k.Trim()];

@@ -177,18 +177,18 @@ namespace XDesignerGUI
 			myReader.Load(strFileName);
 			myDesignDocument.Modified = false;
 			myDesignDocument.PreviewInvalidate = true;
-			myScaleViewer.RefreshView();
 			RefreshView();
 			this.Text = myControl.FormCaption;
 		}
 		/// <summary>
-		/// Rebuilds the tree and repaints the design view.
+		/// Rebuilds the tree and repaints the design view and the overview.
 		/// </summary>
 		public void RefreshView()
 		{
 			myControl.RefreshTreeView2();
 			myTreeView.SelectedNode = myControl.GetNode(myDesignDocument.CurrentObject);
 			myView.Refresh();
+			myScaleViewer.RefreshView();
 		}
 		public string GetStringRes(string strName, params object[] args)
 		{
