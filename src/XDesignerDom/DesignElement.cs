@@ -28,7 +28,6 @@ namespace XDesignerDom
 		public string ID
 		{
 			get { return strID; }
-			set { strID = value; }
 		}
 		public virtual string Text
 		{
@@ -77,10 +76,6 @@ namespace XDesignerDom
 		public DesignElementContainer Parent
 		{
 			get { return myParent; }
-		}
-		public DesignDocument OwnerDocument
-		{
-			get { return myOwnerDocument; }
 		}
 		internal virtual void SetOwner(DesignElementContainer vParent, DesignDocument vDocument)
 		{
