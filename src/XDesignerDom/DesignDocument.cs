@@ -249,9 +249,13 @@ namespace XDesignerDom
 		{
 			Transform(myDocument);
 		}
+		/// <summary>
+		/// Transforms the XML of the element; the document's ForXSLTFlag holds only for this XML.
+		/// </summary>
 		public void Transform(DesignElement element)
 		{
 			XmlDocument myDoc = element.ToXMLDocument();
+			myDocument.ForXSLTFlag = false;
 			StringWriter myWriter = new StringWriter();
 			try 
 			{
