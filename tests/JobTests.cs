@@ -99,6 +99,19 @@ namespace DBStruct.Tests
 				Assert.Same(table.Items[0], link.Element1);
 				Assert.Same(table.Items[1], link.Element2);
 				Assert.True(doc.Modified && bar.GetPushed("point"));
+				bar.GetButton("tablegroup").PerformClick();
+				UI.Mouse(view, "Down", 400, 50);
+				DesignTableGroupElement group = (DesignTableGroupElement)doc.Items[2];
+				UI.Mouse(view, "Down", 598, 198);
+				UI.Mouse(view, "Move", 648, 258);
+				UI.Mouse(view, "Up", 648, 258);
+				Assert.Equal("250 210", group.Width + " " + group.Height);
+				bar.GetButton("move").PerformClick();
+				int linkLeft = link.Left;
+				UI.Mouse(view, "Down", 60, 55);
+				UI.Mouse(view, "Move", 160, 105);
+				UI.Mouse(view, "Up", 160, 105);
+				Assert.Equal("150 100 " + (linkLeft + 100), table.Left + " " + table.Top + " " + link.Left);
 			}
 		}
 
@@ -273,6 +286,10 @@ namespace DBStruct.Tests
 				UI.Click(panel, "生成代码");
 				Assert.StartsWith("CREATE TABLE emp (", code.Text);
 				Assert.DoesNotContain("CREATE TABLE dept", code.Text);
+				templates.SelectedIndex = templates.Items.Add(Path.Combine(UI.Bin, "nosuch"));
+				UI.Click(panel, "生成代码");
+				Assert.Equal("", code.Text);
+				Assert.False(UI.Field<Button>(frm, "cmdSaveCode").Enabled);
 			}
 		}
 
