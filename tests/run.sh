@@ -9,4 +9,4 @@ dotnet stubs/SqlServerStub/bin/Debug/net10.0/SqlServerStub.dll 14330 "$work/demo
 stub=$!
 trap 'kill $stub; rm -rf "$work"' EXIT
 for i in $(seq 100); do grep -q listening "$work/stub.log" && break; sleep 0.2; done
-SQLSTUB_PORT=14330 MONO_IOMAP=all xvfb-run -a dotnet test tests
+SQLSTUB_PORT=14330 xvfb-run -a dotnet test tests

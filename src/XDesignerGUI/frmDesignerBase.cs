@@ -55,7 +55,7 @@ namespace XDesignerGUI
 			myTransform = new DesignDocumentTransform(myDesignDocument);
 
 			this.Text = GetStringRes("title");
-			this.ClientSize = new Size(1100, 720);
+			this.ClientSize = new Size(1180, 720);
 			myToolbar.LoadButtons(myResource.SelectNodes("//button"));
 			myToolbar.ButtonClick += new XToolbarButtonClickHandler(myToolbar_ButtonClick);
 			myTreeView.Dock = DockStyle.Fill;
