@@ -173,11 +173,14 @@ namespace DBStruct.Tests
 				DesignDBDocument doc = UI.Doc(frm);
 				DesignDBTableElement emp = doc.GetTable("emp");
 				doc.SetCurrentObject(emp.Items[0]);
+				TreeNode node = UI.Field<DesignFormHelper>(frm, "myControl").GetNode(emp);
 				frm.HandleCommand("sortasc", null, null, null);
 				Assert.Equal(new[] { "dept_id", "empno", "ename", "salary" }, emp.GetFieldNames());
 				Assert.Equal(0, doc.GetField("emp.dept_id").Top);
+				Assert.Equal("dept_id", node.Nodes[0].Text);
 				frm.HandleCommand("sortdesc", null, null, null);
 				Assert.Equal(new[] { "salary", "ename", "empno", "dept_id" }, emp.GetFieldNames());
+				Assert.Equal("salary", node.Nodes[0].Text);
 				emp.Left = 0;
 				doc.SetCurrentObject(emp.Parent);
 				frm.HandleCommand("sortposition", null, null, null);
@@ -203,6 +206,11 @@ namespace DBStruct.Tests
 				bar.GetButton("showfieldname").PerformClick();
 				Assert.False(doc.ShowObjectName);
 				Assert.Equal("姓名 员工", helper.GetNode(field).Text + " " + helper.GetNode(doc.GetTable("emp")).Text);
+				Assert.Equal("姓名   nvarchar(40)", field.Text);
+				bar.GetButton("showfielddesc").PerformClick();
+				Assert.Equal("nvarchar(40)", field.Text);
+				bar.GetButton("showfieldname").PerformClick();
+				Assert.Equal("ename     nvarchar(40)", field.Text);
 			}
 		}
 
@@ -282,6 +290,8 @@ namespace DBStruct.Tests
 				Assert.StartsWith("CREATE TABLE dept (", code.Text);
 				Assert.Contains("    PRIMARY KEY (empno)\n);\n\nCREATE TABLE log (", code.Text);
 				UI.Field<CheckBox>(frm, "chkSingleTable").Checked = true;
+				UI.Click(panel, "生成代码");
+				Assert.DoesNotContain("isstring", doc.ToXMLDocument().OuterXml);
 				doc.SetCurrentObject(doc.GetField("emp.ename"));
 				UI.Click(panel, "生成代码");
 				Assert.StartsWith("CREATE TABLE emp (", code.Text);

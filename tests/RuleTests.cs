@@ -99,7 +99,7 @@ namespace DBStruct.Tests
 			Assert.Equal(new[] { "dept_id", "empno", "ename", "salary" }, doc.GetTable("emp").GetFieldNames());
 			string[] flags = doc.AllTables.Cast<DesignDBTableElement>().SelectMany(t => t.Items.Cast<DesignDBFieldElement>())
 				.Select(f => f.FName + (f.PrimaryKey ? " key" : "") + (f.Indexed ? " index" : "") + (f.Nullable ? " null" : "")).ToArray();
-			Assert.Equal(new[] { "id key index", "name", "dept_id index null", "empno key index", "ename null", "salary null" }, flags);
+			Assert.Equal(new[] { "id key index", "name index", "dept_id index null", "empno key index", "ename null", "salary null" }, flags);
 			Assert.Equal("ename nvarchar 40", doc.GetField("emp.ename").Desc + " " + doc.GetField("emp.ename").FType + " " + doc.GetField("emp.ename").FWidth);
 		}
 

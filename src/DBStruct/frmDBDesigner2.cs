@@ -301,6 +301,7 @@ namespace DBStruct
                             table.SortChild(true, false);
                             table.Resize();
                             ele.Invalidate();
+                            myControl.RefreshTreeNode(ele);
                         }
                         break;
                     }
@@ -318,6 +319,7 @@ namespace DBStruct
                             table.SortChild(false, false);
                             table.Resize();
                             ele.Invalidate();
+                            myControl.RefreshTreeNode(ele);
                         }
                         break;
                     }
@@ -358,7 +360,6 @@ namespace DBStruct
                         this.Cursor = Cursors.WaitCursor;
                         // The toolbar button's pushed state is the source of the flag.
                         myDBDesignDocument.ShowObjectDesc = myToolbar.GetPushed("showfielddesc");
-                        // Unlike showfieldname, this also calls RefreshSize2 before repainting.
                         myDBDesignDocument.RefreshSize2();
                         myScaleViewer.RefreshView();
                         myControl.RefreshTreeView2();
@@ -370,6 +371,7 @@ namespace DBStruct
                         vHandle = true;
                         this.Cursor = Cursors.WaitCursor;
                         myDBDesignDocument.ShowObjectName = myToolbar.GetPushed("showfieldname");
+                        myDBDesignDocument.RefreshSize2();
                         myScaleViewer.RefreshView();
                         myControl.RefreshTreeView2();
                         this.Cursor = Cursors.Default;
@@ -460,7 +462,8 @@ namespace DBStruct
                 Template = Path.Combine(Application.StartupPath, this.cboTemplate.Text + ".xml");
             }
             this.myTransform.LoadXSLTDocument(Template);
-            // Set before either transform path and not reset in this method.
+            // Set before either transform path; the transform clears it, and so does the early
+            // return below.
             this.myDesignDocument.ForXSLTFlag = true;
 
             if (chkSingleTable.Checked == true)
@@ -480,9 +483,10 @@ namespace DBStruct
                     }
                 }
                 // With no table or field selected in the tree, nothing is generated or shown. The
-                // template load and flag above have already been applied.
+                // template load above has already been applied.
                 if (null == table)
                 {
+                    this.myDesignDocument.ForXSLTFlag = false;
                     return;
                 }
 

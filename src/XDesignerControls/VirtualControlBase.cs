@@ -41,17 +41,19 @@ namespace XDesignerControls
 			}
 		}
 		/// <summary>
-		/// Fits the scroll area to the document and repaints.
+		/// Fits the scroll area to the document and repaints; the overview is drawn again too.
 		/// </summary>
 		public override void Refresh()
 		{
 			this.AutoScrollMinSize = new Size(myDocument.Width, myDocument.Height);
+			myDocument.PreviewInvalidate = true;
 			base.Refresh();
 		}
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			e.Graphics.TranslateTransform(AutoScrollPosition.X, AutoScrollPosition.Y);
 			myDocument.RefreshView(new DesignPaintEventArgs(e.Graphics, myDocument.AbsBounds));
+			base.OnPaint(e);
 		}
 		private Point ToDocument(Point p)
 		{

@@ -122,9 +122,7 @@ namespace XDesignerData
 						if( myF != null ) 
 						{
 							myF.bolIndexed = true;
-							// Each index row overwrites the key flag, so a field in several
-							// indexes keeps the value from the last row read.
-							myF.bolPrimaryKey = Convert.ToBoolean(dr["PRIMARY_KEY"]);
+							if( Convert.ToBoolean(dr["PRIMARY_KEY"]) ) myF.bolPrimaryKey = true;
 						}
 					}
 				}
@@ -259,7 +257,7 @@ namespace XDesignerData
 							if( myF != null ) 
 							{
 								myF.bolIndexed = true;
-								myF.bolPrimaryKey = PrimaryKey;
+								if( PrimaryKey ) myF.bolPrimaryKey = true;
 							}
 						}
 					}

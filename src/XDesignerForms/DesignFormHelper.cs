@@ -43,12 +43,16 @@ namespace XDesignerForms
 			myTreeView.EndUpdate();
 		}
 		/// <summary>
-		/// Sets the text and icon of the element's node and builds its children again.
+		/// Sets the text and icon of the element's node and builds its children again; the current
+		/// object stays selected.
 		/// </summary>
 		public void RefreshTreeNode(DesignElement element)
 		{
 			TreeNode myNode = GetNode(element);
-			if( myNode != null ) FillNode(myNode, element);
+			if( myNode == null ) return;
+			DesignElement myCurrent = myDocument.CurrentObject;
+			FillNode(myNode, element);
+			myTreeView.SelectedNode = GetNode(myCurrent);
 		}
 		private void FillNode(TreeNode myNode, DesignElement element)
 		{

@@ -75,6 +75,8 @@ namespace XDesignerGUI
 
 			myView.Dock = DockStyle.Fill;
 			myView.Document = myDesignDocument;
+			// The overview follows each repaint of the design view that marked it out of date.
+			myView.Paint += delegate { myScaleViewer.RefreshView(); };
 			TabPage tabDesign = new TabPage("设计");
 			tabDesign.Controls.Add(myView);
 			Button cmdCreateCode = new Button();
