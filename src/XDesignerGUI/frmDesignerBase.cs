@@ -178,7 +178,6 @@ namespace XDesignerGUI
 			myDesignDocument.SetCurrentObject(null);
 			myReader.Load(strFileName);
 			myDesignDocument.Modified = false;
-			myDesignDocument.PreviewInvalidate = true;
 			RefreshView();
 			this.Text = myControl.FormCaption;
 		}
