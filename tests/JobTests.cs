@@ -112,6 +112,9 @@ namespace DBStruct.Tests
 				UI.Mouse(view, "Move", 160, 105);
 				UI.Mouse(view, "Up", 160, 105);
 				Assert.Equal("150 100 " + (linkLeft + 100), table.Left + " " + table.Top + " " + link.Left);
+				ListView rows = UI.Field<ListView>(UI.Field<PropertyListControl>(frm, "myPropertyList"), "lvwItems");
+				Assert.Same(table, doc.CurrentObject);
+				Assert.Contains(rows.Items.Cast<ListViewItem>(), i => i.Text == "left" && i.SubItems[1].Text == "150");
 			}
 		}
 

@@ -236,6 +236,7 @@ namespace XDesignerGUI
 		private void myDocument_RefreshTreeNode(DesignDocument document, DesignElement element, int ChangeMode)
 		{
 			if( ChangeMode == 1 && element != document ) myControl.RefreshTreeNode(element);
+			if( element == myDesignDocument.CurrentObject ) ShowProperties(element);
 		}
 		/// <summary>
 		/// Applies the edited value to the current object.
