@@ -38,6 +38,7 @@ namespace DBStruct.Tests
 				Assert.Equal(new[] { "empno", "ename", "dept_id", "salary" }, doc.GetTable("emp").GetFieldNames());
 				Assert.True(doc.GetField("emp.empno").PrimaryKey);
 				Assert.Equal("40", doc.GetField("emp.ename").FWidth);
+				Assert.Equal("empno", doc.GetTable("emp").KeyField);
 				Assert.Same(doc.GetField("dept.id"), ((DesignLinkElement)doc.Items[2]).Element2);
 			}
 			File.Delete(file);
@@ -230,6 +231,7 @@ namespace DBStruct.Tests
 				Assert.Null(doc.GetTable("emp").Tag);
 				Assert.All(doc.GetTable("emp").Items.Cast<DesignDBFieldElement>(), f => Assert.Null(f.Tag));
 				Assert.Equal("编号 4", doc.GetField("dept.id").Desc + " " + doc.GetField("dept.id").FWidth);
+				Assert.Contains("int(4)", doc.GetField("dept.id").Text);
 				Assert.True(doc.Modified);
 				Assert.Same(doc, UI.Field<TreeView>(frm, "myTreeView").SelectedNode.Tag);
 			}
@@ -259,6 +261,7 @@ namespace DBStruct.Tests
 				}
 				string file = Path.Combine(Application.StartupPath, "tempdb.html");
 				Assert.Contains("<td>研发部</td>", File.ReadAllText(file, Encoding.GetEncoding(936)));
+				Assert.Contains("<td>市场&amp;销售部</td>", File.ReadAllText(file, Encoding.GetEncoding(936)));
 				File.Delete(file);
 				Assert.Equal(UI.Conn, shown[1]);
 				Assert.True(prev.Enabled && ! next.Enabled);
@@ -280,7 +283,9 @@ namespace DBStruct.Tests
 				UI.Field<TabControl>(frm, "myTab").SelectedIndex = 1;
 				Panel panel = UI.Field<Panel>(frm, "pnlCreateCode");
 				TextEditorControl code = UI.Field<TextEditorControl>(frm, "txtCode");
+				doc.GetField("emp.salary").FType = "float";
 				UI.Click(panel, "生成代码");
+				Assert.Contains("fname=\"salary\" isstring=\"0\" isinteger=\"0\" isfloat=\"1\"", code.Text);
 				Assert.StartsWith("<?xml", code.Text);
 				Assert.Contains("tname=\"log\"", code.Text);
 				Assert.Contains("isstring=\"1\"", code.Text);

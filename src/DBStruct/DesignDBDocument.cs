@@ -340,6 +340,7 @@ namespace DBStruct
 				else 
 				{
 					t1.Unite(t);
+					t1.PreferredWidth = 0;
 					t1.RefreshPreferredWidth();
 					t1.Resize();
 					t1.Tag = null;
@@ -362,13 +363,19 @@ namespace DBStruct
 				{
 					doc.ConnectionString = myDlg.ConnectionString;
 					IDbConnection myConn = myDlg.CreatedConnection;
-					// The dialog's connection is opened here and disposed after loading. Anything
-					// not Oracle or Jet is read as SQL Server.
-					myConn.Open();
-					if( ConnectionHelper.IsOracle(myConn) ) doc.LoadFromOracle(myConn);
-					else if( ConnectionHelper.IsJet40(myConn) ) doc.LoadFromJet40(myConn);
-					else doc.LoadFromSQLServer(myConn);
-					myConn.Dispose();
+					// The dialog's connection is opened here and disposed after loading, even when
+					// loading fails. Anything not Oracle or Jet is read as SQL Server.
+					try 
+					{
+						myConn.Open();
+						if( ConnectionHelper.IsOracle(myConn) ) doc.LoadFromOracle(myConn);
+						else if( ConnectionHelper.IsJet40(myConn) ) doc.LoadFromJet40(myConn);
+						else doc.LoadFromSQLServer(myConn);
+					}
+					finally 
+					{
+						myConn.Dispose();
+					}
 					return true;
 				}
 			}

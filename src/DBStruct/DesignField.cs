@@ -189,10 +189,9 @@ namespace DBStruct{
 		}
 		public override string TagName{ get{ return "field"; }	}
 		public override bool FromXML(XmlElement RootElement){
-			// ConvertList is cleared before reading, but CustomProperties is not, so loaded
-			// property entries are merged into any that already exist.
 			base.FromXML (RootElement);
 			ConvertList.Clear();
+			CustomProperties.Clear();
 			foreach(XmlNode xNode in RootElement.ChildNodes){
 				if( xNode.Name == "convert" ){
 					XmlElement element = (XmlElement) xNode;
@@ -334,9 +333,8 @@ namespace DBStruct{
 			if( this.FType != null ){
 				string ftype = this.FType.ToUpper().Trim();
 				// The "INT" test also matches types such as "BIGINT" and "POINT". Note that
-				// "FLOAT" is counted here as an integer and "NUMERIC" is in both this test and
-				// IsFloatField.
-				return ( ftype.IndexOf("NUMBER") >= 0 || ftype.IndexOf("INT") >=0 || ftype.IndexOf("NUMERIC") >= 0 || ftype.IndexOf("FLOAT") >= 0 );
+				// "NUMERIC" is in both this test and IsFloatField.
+				return ( ftype.IndexOf("NUMBER") >= 0 || ftype.IndexOf("INT") >=0 || ftype.IndexOf("NUMERIC") >= 0 );
 			}else return false;
 		}
 		/// <summary>
@@ -346,7 +344,7 @@ namespace DBStruct{
 		public bool IsFloatField(){
 			if( this.FType != null ){
 				string ftype = this.FType.ToUpper().Trim();
-				return ( ftype.IndexOf("NUMERIC") >= 0 || ftype.IndexOf("REAL") >=0 || ftype.IndexOf("MONEY") >= 0 || ftype.IndexOf("DECIMAL") >= 0 );
+				return ( ftype.IndexOf("NUMERIC") >= 0 || ftype.IndexOf("FLOAT") >= 0 || ftype.IndexOf("REAL") >=0 || ftype.IndexOf("MONEY") >= 0 || ftype.IndexOf("DECIMAL") >= 0 );
 			}else return false;
 		}
 		public bool IsByteField(){

@@ -128,9 +128,7 @@ namespace DBStruct{
 			}else{
 				if( sender != null ){
 					index = myItems.IndexOf(sender);
-					// Unlike the full rebuild, this always appends "(width)", giving "type()" when
-					// the width is blank.
-					name  = sender.FType + "(" + sender.FWidth + ")";
+					name  = (string)ftype[index];
 					if(((DesignDBDocument)myOwnerDocument).ShowObjectName ) name = (string)fields[index] + " " + name;
 					if(((DesignDBDocument)myOwnerDocument).ShowObjectDesc ) name = (string)descs[index] + " " + name;
 					sender.Text = name;
@@ -289,6 +287,7 @@ namespace DBStruct{
 			Saver.SetString( "remark", Remark);
 			Saver.SetString( "desc", Desc);
 			Saver.SetString( "tname", TName);
+			Saver.SetString( "keyfield", KeyField);
 			Saver.SetColor( "captioncolor", intCaptionColor, DefaultCaptionColor );
 			Saver.SetColor( "captionbackcolor", intCaptionBackColor, DefaultCaptionBackColor );
 			Saver.SetColor( "backcolor", myBorder.BackColor, DefaultBackColor );

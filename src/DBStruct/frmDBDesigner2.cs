@@ -393,29 +393,35 @@ namespace DBStruct
                                 // kept even if loading fails.
                                 myDBDesignDocument.ConnectionString = dlg.ConnectionString;
                                 IDbConnection Conn = dlg.CreatedConnection;
-                                Conn.Open();
                                 // The schema is read into a separate document and merged into the
                                 // open one by Unite.
                                 DesignDBDocument tp = new DesignDBDocument();
-                                if (ConnectionHelper.IsOracle(Conn))
+                                try
                                 {
-                                    tp.LoadFromOracle(Conn);
+                                    Conn.Open();
+                                    if (ConnectionHelper.IsOracle(Conn))
+                                    {
+                                        tp.LoadFromOracle(Conn);
+                                    }
+                                    else if (ConnectionHelper.IsJet40(Conn))
+                                    {
+                                        tp.LoadFromJet40(Conn);
+                                    }
+                                    else if (ConnectionHelper.IsSQLServer(Conn))
+                                    {
+                                        tp.LoadFromSQLServer(Conn);
+                                    }
+                                    else
+                                    {
+                                        // An unsupported type only alerts; the merge and refresh below
+                                        // still run.
+                                        myControl.Alert("不支持的数据库类型", false);
+                                    }
                                 }
-                                else if (ConnectionHelper.IsJet40(Conn))
+                                finally
                                 {
-                                    tp.LoadFromJet40(Conn);
+                                    Conn.Dispose();
                                 }
-                                else if (ConnectionHelper.IsSQLServer(Conn))
-                                {
-                                    tp.LoadFromSQLServer(Conn);
-                                }
-                                else
-                                {
-                                    // An unsupported type only alerts; the merge and refresh below
-                                    // still run.
-                                    myControl.Alert("不支持的数据库类型", false);
-                                }
-                                Conn.Dispose();
                                 myDBDesignDocument.Unite(tp);
                                 myDesignDocument.PreviewInvalidate = true;
                                 myScaleViewer.RefreshView();
@@ -599,7 +605,7 @@ namespace DBStruct
                                     {
                                         sb.Append("<p /><table cellspacing='0' rules='all' bordercolor='#999999' border='1'  style='border-color:#CC0066; border-collapse:collapse;  ' bgcolor='#f1f1f1'><tr style='background-color:#c2c2c2;'>");
                                         for (i = 0; i <= Reader.FieldCount - 1; i++)
-                                            sb.Append("<td>" + Reader.GetName(i) + "</td>");
+                                            sb.Append("<td>" + System.Web.HttpUtility.HtmlEncode(Reader.GetName(i)) + "</td>");
                                         sb.Append("</tr>");
 
                                         j = 0;
@@ -614,7 +620,7 @@ namespace DBStruct
                                                 if (Reader.IsDBNull(n) == true)
                                                     sb.Append("[NULL]");
                                                 else
-                                                    sb.Append(Convert.ToString(Reader.GetValue(n)));
+                                                    sb.Append(System.Web.HttpUtility.HtmlEncode(Convert.ToString(Reader.GetValue(n))));
                                                 sb.Append("</td>");
                                             }
                                             sb.Append("\r\n</tr>");
