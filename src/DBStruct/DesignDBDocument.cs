@@ -22,7 +22,7 @@ namespace DBStruct
 	{
 		public bool ShowObjectName = true;
 		public bool ShowObjectDesc = false;
-		public int LabelEditMode = 0;
+		public int LabelEditMode = LabelEditModeConst.Name;
 		public string ConnectionString = null;
 		
 

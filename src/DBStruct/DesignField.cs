@@ -36,13 +36,14 @@ namespace DBStruct{
 		#region [[ Label Edit Features ]]
 		protected override string EditLabelValue{
 			get{
-				// LabelEditMode 1 edits the description; any other value edits the field name. The
-				// table uses 0 as its test, so the two classes read the mode differently.
-				if( ((DesignDBDocument)myOwnerDocument).LabelEditMode == 1 ) return Desc;
+				// LabelEditModeConst.Desc edits the description; any other value edits the field
+				// name. The table tests for LabelEditModeConst.Name, so the two classes read the
+				// mode differently.
+				if( ((DesignDBDocument)myOwnerDocument).LabelEditMode == LabelEditModeConst.Desc ) return Desc;
 				else return FName;
 			}
 			set{
-				if( ((DesignDBDocument)myOwnerDocument).LabelEditMode == 1 ) Desc = value;
+				if( ((DesignDBDocument)myOwnerDocument).LabelEditMode == LabelEditModeConst.Desc ) Desc = value;
 				else FName = value;
 				// Only a changed preferred width forces the parent table to resize and repaint;
 				// otherwise RefreshPreferredWidth just rewrites this field's text.

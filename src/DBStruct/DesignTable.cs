@@ -170,11 +170,11 @@ namespace DBStruct{
 		}
 		protected override string EditLabelValue{
 			get{
-				if( ((DesignDBDocument)myOwnerDocument).LabelEditMode == 0 ) return TName;
+				if( ((DesignDBDocument)myOwnerDocument).LabelEditMode == LabelEditModeConst.Name ) return TName;
 				else return Desc;
 			}
 			set{
-				if( ((DesignDBDocument)myOwnerDocument).LabelEditMode == 0 ) TName = value;
+				if( ((DesignDBDocument)myOwnerDocument).LabelEditMode == LabelEditModeConst.Name ) TName = value;
 				else Desc = value;
 			}
 		}
@@ -355,11 +355,11 @@ namespace DBStruct{
 		#region [[ Label Edit Features ]]
 		protected override string EditLabelValue{
 			get{
-				if( ((DesignDBDocument)myOwnerDocument).LabelEditMode == 0 ) return strID;
+				if( ((DesignDBDocument)myOwnerDocument).LabelEditMode == LabelEditModeConst.Name ) return strID;
 				else return strText;
 			}
 			set{
-				if( ((DesignDBDocument)myOwnerDocument).LabelEditMode == 0 ) strID = value;
+				if( ((DesignDBDocument)myOwnerDocument).LabelEditMode == LabelEditModeConst.Name ) strID = value;
 				else strText = value;
 			}
 		}
