@@ -91,7 +91,7 @@ namespace DBStruct
 		{
 			RefreshSize2(myItems);
 			FixBounds(true);
-			((VirtualControlBase)base.VirtualControl).Refresh();
+			base.VirtualControl.Refresh();
 		}
 		/// <summary>
 		/// Groups recompute their own children; other item types are left as they are.

@@ -172,12 +172,12 @@ namespace DBStruct{
 			//通知系统进行组合下拉列表
 			if( Saver is PropertyListItemCollection ){
 				PropertyListItemCollection props = (PropertyListItemCollection)Saver;
-				PropertyStringItem pSI = (PropertyStringItem)props["fformat"];
+				PropertyStringItem pSI = props["fformat"];
 				pSI.ListItems = new string[]{
 												"String","Integer","Decimal","Double","DateTime","Base64",
 												"YYYYMMDDHHMMSS","YYYYMMDDHHMM","YYYYMMDDHH","YYYYMMDD","HHMMSS"
 											};
-				pSI = (PropertyStringItem)props["ftype"];
+				pSI = props["ftype"];
 				pSI.ListItems = new string[]{
 												"image","text","uniqueidentifier","tinyint",
 												"smallint","int","smalldatetime","real","money","datetime","float",

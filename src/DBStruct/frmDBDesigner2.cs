@@ -251,7 +251,7 @@ namespace DBStruct
                     else if (button.Command == "fieldlink")
                     {
                         // Field links are created with the document itself as their container.
-                        myDesignDocument.BeginCreateLineElement("fieldlink", (DesignElementContainer)myDesignDocument);
+                        myDesignDocument.BeginCreateLineElement("fieldlink", myDesignDocument);
                     }
                     else
                     {
