@@ -45,7 +45,6 @@ namespace DBStruct
 				convdoc.Load(myStream);
 				myStream.Close();
 				myDoc = base.ConvertXMLDocument(convdoc,myDoc,strFileName);
-				myDocument.FileName = null;
 				((DesignDBDocument)myDocument).PDMStyle = true;//pdm
 				((DesignDBDocument)myDocument).ERWin4 = false;
 				myDocument.FromXML(myDoc.DocumentElement);

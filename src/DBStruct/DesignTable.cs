@@ -58,7 +58,7 @@ namespace DBStruct{
 			if( myItems.Count == 0 ){
 				if( myBounds.Width < intPreferredWidth ) myBounds.Width = intPreferredWidth;
 			}else myBounds.Width = intPreferredWidth;
-			if( myBounds.Width < 100 ) myBounds.Width = 100;;
+			if( myBounds.Width < 100 ) myBounds.Width = 100;
 
 			int yy = 0;
 			// Every field row is a fixed 20 pixels tall at full table width; with 5 fields the

@@ -269,10 +269,9 @@ namespace DBStruct
                 return true;
             }
             bool vHandle = false;
-            DesignElementContainer ele;
             // A selected field resolves to its parent container, so the sort and open commands act
             // on the field's table. ele stays null when nothing is selected.
-            ele = (this.myDesignDocument.CurrentObject as DesignElementContainer);
+            DesignElementContainer ele = this.myDesignDocument.CurrentObject as DesignElementContainer;
             if (ele == null && myDesignDocument.CurrentObject != null)
             {
                 ele = myDesignDocument.CurrentObject.Parent;
@@ -290,8 +289,7 @@ namespace DBStruct
                 case "sortasc":
                     {
                         vHandle = true;
-                        DesignDBTableElement table;
-                        table = ele as DesignDBTableElement;
+                        DesignDBTableElement table = ele as DesignDBTableElement;
                         if (table == null)
                         {
                             myControl.Alert(GetStringRes("alert_selecttable"), false);
@@ -308,8 +306,7 @@ namespace DBStruct
                 case "sortdesc":
                     {
                         vHandle = true;
-                        DesignDBTableElement table;
-                        table = ele as DesignDBTableElement;
+                        DesignDBTableElement table = ele as DesignDBTableElement;
                         if (table == null)
                         {
                             myControl.Alert(GetStringRes("alert_selecttable"), false);
@@ -328,11 +325,10 @@ namespace DBStruct
                         vHandle = true;
                         if (ele is DesignDBTableElement)
                         {
-                            string sTable = ((DesignDBTableElement)ele).TName;
                             // The table name goes into the SQL as it stands. The query then runs
                             // through the same path as the Execute button, including the
                             // connection dialog and the history.
-                            txtSQL.Text = "Select * From " + sTable;
+                            txtSQL.Text = "Select * From " + ((DesignDBTableElement)ele).TName;
 
                             cmdExecuteSQL_Click(null, null);
                         }
@@ -433,8 +429,7 @@ namespace DBStruct
                         }
                         finally
                         {
-                            if (dlg != null)
-                                dlg.Dispose();
+                            dlg.Dispose();
                         }
                         break;
                     }
@@ -472,7 +467,7 @@ namespace DBStruct
             // return below.
             this.myDesignDocument.ForXSLTFlag = true;
 
-            if (chkSingleTable.Checked == true)
+            if (chkSingleTable.Checked)
             {
 
                 DesignDBTableElement table = null;
@@ -592,7 +587,7 @@ namespace DBStruct
                                               "	<head><title>查询结果</title></head>\r\n" +
                                               "	<style>TD {FONT-FAMILY: 宋体; FONT-SIZE: 9pt}</style>\r\n" +
                                               "	<body topmargin='1' leftmargin='1' rightmargin='1' bottommargin='1' bgcolor='#c3c3c3'>");
-                                    bool iSLarge = false;
+                                    bool isLarge = false;
                                     int i;
                                     int j;
                                     int n;
@@ -617,7 +612,7 @@ namespace DBStruct
                                             for (n = 0; n <= Reader.FieldCount - 1; n++)
                                             {
                                                 sb.Append("\r\n<td>");
-                                                if (Reader.IsDBNull(n) == true)
+                                                if (Reader.IsDBNull(n))
                                                     sb.Append("[NULL]");
                                                 else
                                                     sb.Append(System.Web.HttpUtility.HtmlEncode(Convert.ToString(Reader.GetValue(n))));
@@ -631,7 +626,7 @@ namespace DBStruct
                                             // no further rows are read from this result set.
                                             if (sb.Length > 51200)
                                             {
-                                                iSLarge = true;
+                                                isLarge = true;
                                                 break;
                                             }
                                         }
@@ -640,22 +635,20 @@ namespace DBStruct
 
                                         // After the cap is hit, later result sets are skipped as
                                         // well as the remaining rows.
-                                        if (iSLarge)
+                                        if (isLarge)
                                             break;
                                     } while (Reader.NextResult());//多结果集
-                                    if (iSLarge)
+                                    if (isLarge)
                                         sb.Append("<br/><b>数据量过多,无法全部显示</b>");
 
                                     sb.Append("</body></html>");
                                     Reader.Close();
 
-                                    string strTempFile;
-                                    strTempFile = Path.Combine(Application.StartupPath, "tempdb" + ".html");
-                                    StreamWriter sw;
+                                    string strTempFile = Path.Combine(Application.StartupPath, "tempdb.html");
                                     // The false argument overwrites the file, so each query
                                     // replaces the previous page at the same fixed path. Code page
                                     // 936 is the same encoding set on txtSQL.
-                                    sw = new StreamWriter(strTempFile, false, System.Text.Encoding.GetEncoding(936));
+                                    StreamWriter sw = new StreamWriter(strTempFile, false, System.Text.Encoding.GetEncoding(936));
                                     sw.Write(sb.ToString());
                                     sw.Close();
                                     myTab.SelectedTab = this.tabQuery;

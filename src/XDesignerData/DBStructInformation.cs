@@ -141,9 +141,7 @@ namespace XDesignerData
 		public int LoadFromOracle(IDbConnection myConn) 
 		{
 			int c =0;
-			string strSql = null;
-			
-			strSql = "Select TName,CName,coltype,width  From Col Order by TName,CName";
+			string strSql = "Select TName,CName,coltype,width  From Col Order by TName,CName";
 			Clear();
 			using( IDbCommand myCmd = myConn.CreateCommand() ) 
 			{
@@ -202,8 +200,7 @@ namespace XDesignerData
 		{
 			int c = 0;
 
-			string strSql = null;
-			strSql = @"	select  sysobjects.name ,syscolumns.name  ,systypes.name ,
+			string strSql = @"	select  sysobjects.name ,syscolumns.name  ,systypes.name ,
 								syscolumns.length  , syscolumns.isnullable 
 						from syscolumns,sysobjects,systypes 
 						where syscolumns.id=sysobjects.id 
