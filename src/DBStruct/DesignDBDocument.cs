@@ -16,7 +16,7 @@ using XDesignerControls;
 namespace DBStruct
 {
 	/// <summary>
-	/// DBDesignDocument 的摘要说明。
+	/// DesignDBDocument 的摘要说明。
 	/// </summary>
 	public class DesignDBDocument : DesignDocument
 	{
